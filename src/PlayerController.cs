@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using System;
-using System.Numerics;
 using System.Text;
 using UnityEngine.SceneManagement;
 
@@ -57,7 +56,7 @@ public class PlayerController : MonoBehaviour
             
         if(isOnGround && Input.GetKeyDown(KeyCode.W))
         {
-            GetComponent<Rigidbody2D>().AddForce(UnityEngine.Vector2.up * 180);
+            GetComponent<Rigidbody2D>().AddForce(Vector2.up * 180);
             
             AudioManager.Instance.Play(1);
 
@@ -83,7 +82,7 @@ public class PlayerController : MonoBehaviour
         if(collision.gameObject.tag == "Enemy")
         {
             animator.SetTrigger("die");
-            GetComponent<Rigidbody2D>().AddForce(UnityEngine.Vector2.up * 150);
+            GetComponent<Rigidbody2D>().AddForce(Vector2.up * 150);
             Destroy(GetComponent<CapsuleCollider2D>());
             AudioManager.Instance.Play(0,true);
             Invoke("GameOver", 1f);
