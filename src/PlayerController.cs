@@ -134,7 +134,7 @@ public class PlayerController : MonoBehaviour
             return;
         }       
 
-        string hash = code(GetEvenCharacters(userInput));
+        string hash = ToBase64(GetEvenCharacters(userInput));
         string flag = $"QUARETEC{{{hash}}}";
 
         ShowCorrectPasswordUI(flag);
@@ -185,7 +185,7 @@ public class PlayerController : MonoBehaviour
         return evenChars.ToString();
     }
 
-    private string code(string text)
+    private string ToBase64(string text)
     {
         return Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
     }
