@@ -134,8 +134,8 @@ public class PlayerController : MonoBehaviour
             return;
         }       
 
-        string hash = ToBase64(GetEvenCharacters(userInput));
-        string flag = $"QUARETEC{{{hash}}}";
+        string encoded = ToBase64(GetEvenCharacters(userInput));
+        string flag = $"QUARETEC{{{encoded}}}";
 
         ShowCorrectPasswordUI(flag);
     }
